@@ -1,0 +1,161 @@
+using GoogleAnalysis.Shared;
+using ScreenRecorder.Classes;
+using System;
+using System.CodeDom.Compiler;
+using System.ComponentModel;
+using System.Diagnostics;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using System.Windows.Markup;
+using System.Windows.Media.Animation;
+using System.Windows.Threading;
+
+namespace ScreenRecorder.ToolsWindows
+{
+	public class SatisfactionSurveyWindow : Window, IComponentConnector
+	{
+		private DispatcherTimer timer;
+
+		private bool _contentLoaded;
+
+		public SatisfactionSurveyWindow()
+		{
+			this.InitializeComponent();
+			this.SizeChanged += delegate(object o, SizeChangedEventArgs e)
+			{
+				base.Top = SystemParameters.WorkArea.Bottom - base.ActualHeight;
+			};
+		}
+
+		private void ImgClose_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+		{
+			AnalysisServices.SendSatisfaction(string.Format("满意度弹窗-关闭", Array.Empty<object>()));
+			SettingService.Instance.ShowSatisfactionSurveyWindow = false;
+			SettingService.Instance.SaveConfig();
+			this.Stop();
+		}
+
+		private void ImgGood_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+		{
+			AnalysisServices.SendSatisfaction(string.Format("{0}-{1}", "录屏", "满意"));
+			SettingService.Instance.ShowSatisfactionSurveyWindow = false;
+			SettingService.Instance.SaveConfig();
+			this.Stop();
+		}
+
+		private void ImgBad_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+		{
+			AnalysisServices.SendSatisfaction(string.Format("{0}-{1}", "录屏", "不满意"));
+			SettingService.Instance.ShowSatisfactionSurveyWindow = false;
+			SettingService.Instance.SaveConfig();
+			this.Stop();
+		}
+
+		private void Window_Loaded(object sender, RoutedEventArgs e)
+		{
+			PowerEase powerEase = new PowerEase();
+			powerEase.EasingMode = EasingMode.EaseInOut;
+			DoubleAnimation doubleAnimation = new DoubleAnimation();
+			doubleAnimation.From = SystemParameters.WorkArea.Width;
+			doubleAnimation.To = SystemParameters.WorkArea.Right - base.ActualWidth;
+			doubleAnimation.Duration = TimeSpan.FromMilliseconds(300.0);
+			doubleAnimation.EasingFunction = powerEase;
+			doubleAnimation.FillBehavior = FillBehavior.HoldEnd;
+			DoubleAnimation animation = doubleAnimation;
+			animation.Completed += delegate(object a, EventArgs b)
+			{
+				this.StartCloseTimer();
+			};
+			base.BeginAnimation(Window.LeftProperty, animation, HandoffBehavior.Compose);
+		}
+
+		private void StartCloseTimer()
+		{
+			this.timer = new DispatcherTimer();
+			this.timer.Interval = TimeSpan.FromSeconds(10.0);
+			this.timer.Tick += this.TimerTick;
+			this.timer.Start();
+		}
+
+		private void TimerTick(object sender, EventArgs e)
+		{
+			this.Stop();
+		}
+
+		private void Stop()
+		{
+			if (this.timer != null)
+			{
+				this.timer.Stop();
+				this.timer.Tick -= this.TimerTick;
+			}
+			PowerEase powerEase = new PowerEase();
+			powerEase.EasingMode = EasingMode.EaseInOut;
+			DoubleAnimation doubleAnimation = new DoubleAnimation();
+			doubleAnimation.From = SystemParameters.WorkArea.Right - base.ActualWidth;
+			doubleAnimation.To = SystemParameters.WorkArea.Width;
+			doubleAnimation.Duration = TimeSpan.FromMilliseconds(300.0);
+			doubleAnimation.EasingFunction = powerEase;
+			doubleAnimation.FillBehavior = FillBehavior.Stop;
+			DoubleAnimation animation = doubleAnimation;
+			animation.Completed += this.Doubleanimation_Completed;
+			base.BeginAnimation(Window.LeftProperty, animation, HandoffBehavior.Compose);
+		}
+
+		private void Doubleanimation_Completed(object sender, EventArgs e)
+		{
+			this.Close();
+		}
+
+		protected override void OnMouseEnter(MouseEventArgs e)
+		{
+			base.OnMouseEnter(e);
+			this.timer?.Stop();
+		}
+
+		protected override void OnMouseLeave(MouseEventArgs e)
+		{
+			base.OnMouseLeave(e);
+			this.timer?.Start();
+		}
+
+		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
+		[DebuggerNonUserCode]
+		public void InitializeComponent()
+		{
+			if (this._contentLoaded)
+			{
+				return;
+			}
+			this._contentLoaded = true;
+			Uri resourceLocator = new Uri("/ScreenRecorder+;component/toolswindows/satisfactionsurveywindow.xaml", UriKind.Relative);
+			Application.LoadComponent(this, resourceLocator);
+		}
+
+		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
+		[DebuggerNonUserCode]
+		[EditorBrowsable(EditorBrowsableState.Never)]
+		void IComponentConnector.Connect(int connectionId, object target)
+		{
+			switch (connectionId)
+			{
+			case 1:
+				((SatisfactionSurveyWindow)target).Loaded += this.Window_Loaded;
+				break;
+			case 2:
+				((Image)target).MouseLeftButtonDown += this.ImgClose_MouseLeftButtonDown;
+				break;
+			case 3:
+				((Image)target).MouseLeftButtonDown += this.ImgBad_MouseLeftButtonDown;
+				break;
+			case 4:
+				((Image)target).MouseLeftButtonDown += this.ImgGood_MouseLeftButtonDown;
+				break;
+			default:
+				this._contentLoaded = true;
+				break;
+			}
+		}
+	}
+}
