@@ -1,10 +1,6 @@
 using GoogleAnalysis.Shared;
 using MicrosoftStoreServices.Shared;
 using ScreenRecorder.Classes;
-using ScreenRecorder.Common;
-using ScreenRecorder.Converters;
-using ScreenRecorder.Model;
-using ScreenRecorder.Service;
 using System;
 using System.Windows;
 using System.Windows.Controls;
@@ -17,7 +13,6 @@ using Windows.Services.Store;
 using System.Drawing.Printing;
 using NetPowAnalysis;
 using NetPowAnalysis.MsgModels.PurchaseEventParamModel;
-using ScreenRecorder.Windows;
 using System.CodeDom.Compiler;
 using System.Runtime.CompilerServices;
 using System.Windows.Markup;

@@ -1,9 +1,6 @@
 using GalaSoft.MvvmLight.Threading;
 using ScreenRecorder.Classes;
-using ScreenRecorder.Common;
 using ScreenRecorder.Controls;
-using ScreenRecorder.Model;
-using ScreenRecorder.Service;
 using System;
 using System.Threading;
 using System.Windows;

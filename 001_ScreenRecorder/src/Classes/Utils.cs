@@ -9,11 +9,9 @@
  * running process. After an ffmpeg run, inputs are only replaced or deleted once the output file
  * exists.
  */
-using Jaltetro.Core.Models;
 using Microsoft.Win32;
 using Newtonsoft.Json;
 using QRCoder;
-using RestSharp;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -113,6 +111,16 @@ namespace ScreenRecorder.Classes
             /// offset.
             /// </summary>
             GWL_EXSTYLE = (-20),
+        }
+        /// <summary>
+        /// 录音选项
+        /// </summary>
+        public enum AudioOption
+        {
+            NoAudio = 0,
+            OnlySpeaker = 1,
+            OnlyMicrophone = 2,
+            AllAudio = 3
         }
         
         /// <summary>

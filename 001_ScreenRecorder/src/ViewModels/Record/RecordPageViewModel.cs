@@ -3,6 +3,7 @@ using AForge.Video.DirectShow;
 using AForge.Video.FFMPEG;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
+using NAudio.CoreAudioApi;
 using NAudio.Wave;
 using ScreenRecorder.Classes;
 using ScreenRecorder.Controls;

@@ -13,7 +13,6 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Windows;
-using ScreenRecorder.Views;
 
 namespace ScreenRecorder.ViewModels.VIP
 {

@@ -13,11 +13,9 @@ using System.Windows.Threading;
 
 namespace ScreenRecorder.ToolsWindows
 {
-	public class SatisfactionSurveyWindow : Window, IComponentConnector
+	public partial class SatisfactionSurveyWindow : Window
 	{
 		private DispatcherTimer timer;
-
-		private bool _contentLoaded;
 
 		public SatisfactionSurveyWindow()
 		{
@@ -118,44 +116,6 @@ namespace ScreenRecorder.ToolsWindows
 		{
 			base.OnMouseLeave(e);
 			this.timer?.Start();
-		}
-
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		[DebuggerNonUserCode]
-		public void InitializeComponent()
-		{
-			if (this._contentLoaded)
-			{
-				return;
-			}
-			this._contentLoaded = true;
-			Uri resourceLocator = new Uri("/ScreenRecorder+;component/toolswindows/satisfactionsurveywindow.xaml", UriKind.Relative);
-			Application.LoadComponent(this, resourceLocator);
-		}
-
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		[DebuggerNonUserCode]
-		[EditorBrowsable(EditorBrowsableState.Never)]
-		void IComponentConnector.Connect(int connectionId, object target)
-		{
-			switch (connectionId)
-			{
-			case 1:
-				((SatisfactionSurveyWindow)target).Loaded += this.Window_Loaded;
-				break;
-			case 2:
-				((Image)target).MouseLeftButtonDown += this.ImgClose_MouseLeftButtonDown;
-				break;
-			case 3:
-				((Image)target).MouseLeftButtonDown += this.ImgBad_MouseLeftButtonDown;
-				break;
-			case 4:
-				((Image)target).MouseLeftButtonDown += this.ImgGood_MouseLeftButtonDown;
-				break;
-			default:
-				this._contentLoaded = true;
-				break;
-			}
 		}
 	}
 }

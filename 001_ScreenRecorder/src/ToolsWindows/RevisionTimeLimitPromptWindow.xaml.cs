@@ -15,12 +15,8 @@ using Windows.Services.Store;
 
 namespace ScreenRecorder.ToolsWindows
 {
-	public class RevisionTimeLimitPromptWindow : Window, IComponentConnector
+	public partial class RevisionTimeLimitPromptWindow : Window
 	{
-		internal Button btnBuy;
-
-		private bool _contentLoaded;
-
         public RevisionTimeLimitPromptWindow()
         {
             this.InitializeComponent();
@@ -118,38 +114,5 @@ namespace ScreenRecorder.ToolsWindows
                 text = null;
             }
         }
-
-        [GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		[DebuggerNonUserCode]
-		public void InitializeComponent()
-		{
-			if (this._contentLoaded)
-			{
-				return;
-			}
-			this._contentLoaded = true;
-			Uri resourceLocator = new Uri("/ScreenRecorder+;component/toolswindows/revisiontimelimitpromptwindow.xaml", UriKind.Relative);
-			Application.LoadComponent(this, resourceLocator);
-		}
-
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		[DebuggerNonUserCode]
-		[EditorBrowsable(EditorBrowsableState.Never)]
-		void IComponentConnector.Connect(int connectionId, object target)
-		{
-			switch (connectionId)
-			{
-			case 1:
-				((Button)target).Click += this.BtnEnd_Click;
-				break;
-			case 2:
-				this.btnBuy = (Button)target;
-				this.btnBuy.Click += this.Button_Click;
-				break;
-			default:
-				this._contentLoaded = true;
-				break;
-			}
-		}
 	}
 }

@@ -1,0 +1,102 @@
+/*
+ * Starts one Jaltetro.Core host process per ad, places each host inside the caller's main window
+ * as the ad says, and drives it with the six-field WM_COPYDATA message that the host's MainWindow
+ * parses: width, height, key, reply handle, delay and token. When a host sends its token back
+ * after the delay, the message is sent again, so each ad is shown anew every delay seconds. Close
+ * ends the hosts with WM_CLOSE.
+ */
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+
+namespace Jaltetro.Core
+{
+    /// <summary>
+    /// One ad: the key it is shown for, its size, and its place in the owner window in pixels.
+    /// </summary>
+    public class JaltetroCore
+    {
+        public string ApplicationId { get; set; }
+        public int Width { get; set; }
+        public int Height { get; set; }
+        public int Left { get; set; }
+        public int Top { get; set; }
+    }
+
+    public class JaltetroHelper : NativeWindow
+    {
+        private const int WM_CLOSE = 0x0010;
+        private const int WM_COPYDATA = 0x004A;
+
+        private readonly int seconds;
+        private readonly Dictionary<string, (JaltetroCore ad, Process host)> hosts = new Dictionary<string, (JaltetroCore, Process)>();
+
+        public JaltetroHelper(int seconds, JaltetroCore[] ads)
+        {
+            this.seconds = seconds;
+            // The helper's own window receives the tokens the hosts send back.
+            CreateHandle(new CreateParams());
+            IntPtr owner = Process.GetCurrentProcess().MainWindowHandle;
+            foreach (JaltetroCore ad in ads)
+            {
+                Process host = Process.Start(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Jaltetro.Core.exe"));
+                string token = Guid.NewGuid().ToString("N");
+                hosts.Add(token, (ad, host));
+                Task.Run(() =>
+                {
+                    // The host hooks its messages once its window has loaded.
+                    while (!host.HasExited && host.MainWindowHandle == IntPtr.Zero)
+                    {
+                        Thread.Sleep(100);
+                        host.Refresh();
+                    }
+                    Thread.Sleep(500);
+                    Win32API.SetParent(host.MainWindowHandle, owner);
+                    Win32API.MoveWindow(host.MainWindowHandle, ad.Left, ad.Top, ad.Width, ad.Height, true);
+                    Send(token);
+                });
+            }
+        }
+
+        private void Send(string token)
+        {
+            if (!hosts.TryGetValue(token, out var entry) || entry.host.HasExited)
+                return;
+            var (ad, host) = entry;
+            Win32API.COPYDATASTRUCT data = new Win32API.COPYDATASTRUCT();
+            data.lpData = string.Format("{0} {1} {2} {3} {4} {5}", ad.Width, ad.Height, ad.ApplicationId, Handle.ToInt32(), seconds, token);
+            data.cbData = Encoding.UTF8.GetBytes(data.lpData).Length + 1;
+            Win32API.SendMessage(host.MainWindowHandle, WM_COPYDATA, 0, ref data);
+        }
+
+        protected override void WndProc(ref Message m)
+        {
+            if (m.Msg == WM_COPYDATA)
+            {
+                var reply = (Win32API.COPYDATASTRUCT)m.GetLParam(typeof(Win32API.COPYDATASTRUCT));
+                if (reply.lpData != null && hosts.ContainsKey(reply.lpData))
+                {
+                    string token = reply.lpData;
+                    Task.Run(() => Send(token));
+                }
+            }
+            base.WndProc(ref m);
+        }
+
+        public void Close()
+        {
+            foreach (var (ad, host) in hosts.Values)
+            {
+                if (!host.HasExited)
+                    Win32API.PostMessage(host.MainWindowHandle, WM_CLOSE, IntPtr.Zero, IntPtr.Zero);
+            }
+            hosts.Clear();
+            DestroyHandle();
+        }
+    }
+}

@@ -1,0 +1,6 @@
+/*
+ * Maps the HandyControl XAML namespace onto the stand-in controls of this folder.
+ */
+using System.Windows.Markup;
+
+[assembly: XmlnsDefinition("https://handyorg.github.io/handycontrol", "HandyControl.Controls")]
