@@ -171,14 +171,25 @@ namespace ScreenRecorder.Classes
 
         public string FloatingWindowTop { get; set; }
         
-        public readonly string WECHATLOGINURL = @"https://api.weixin.qq.com/sns/oauth2/access_token";
-        public readonly string TORLAVEXLOGINURL = @"https://pay.app-vendor.example/appPay/api/user/info/threePartiesLogin";
-        public readonly string ACCOUNT_CANCELLATIONURL = @"https://pay.app-vendor.example/appPay/api/user/info/theCancellation";
-        public readonly string ALIPAYQRURL = @"https://pay.app-vendor.example/appPay/api/alipay/order/getQrCode";
-        public readonly string WECHATQRURL = @"https://pay.app-vendor.example/appPay/api/weixin/order/getQrCode";
-        public readonly string TOKEN_URL = @"https://pay.app-vendor.example/appPay/api/user/info/tokenLogin";
-        public readonly string GETPRICEURL = @"https://pay.app-vendor.example/appPay/api/pay/price/getPrice";
-        public readonly string ALIREDIRECTURL = @"https://pay.app-vendor.example/appPay/api/authorize/callback/alipay";
+        /// <summary>
+        /// With the ServiceHost setting of App.config, an address keeps its path and query but goes
+        /// to that host, e.g. the stand-in server on this machine; without it the address stays.
+        /// </summary>
+        public static string ServiceUrl(string url)
+        {
+            string host = System.Configuration.ConfigurationManager.AppSettings["ServiceHost"];
+            int path = url.IndexOf('/', url.IndexOf("://") + 3);
+            return string.IsNullOrWhiteSpace(host) ? url : host.TrimEnd('/') + (path < 0 ? "" : url.Substring(path));
+        }
+
+        public readonly string WECHATLOGINURL = ServiceUrl(@"https://api.weixin.qq.com/sns/oauth2/access_token");
+        public readonly string TORLAVEXLOGINURL = ServiceUrl(@"https://pay.app-vendor.example/appPay/api/user/info/threePartiesLogin");
+        public readonly string ACCOUNT_CANCELLATIONURL = ServiceUrl(@"https://pay.app-vendor.example/appPay/api/user/info/theCancellation");
+        public readonly string ALIPAYQRURL = ServiceUrl(@"https://pay.app-vendor.example/appPay/api/alipay/order/getQrCode");
+        public readonly string WECHATQRURL = ServiceUrl(@"https://pay.app-vendor.example/appPay/api/weixin/order/getQrCode");
+        public readonly string TOKEN_URL = ServiceUrl(@"https://pay.app-vendor.example/appPay/api/user/info/tokenLogin");
+        public readonly string GETPRICEURL = ServiceUrl(@"https://pay.app-vendor.example/appPay/api/pay/price/getPrice");
+        public readonly string ALIREDIRECTURL = ServiceUrl(@"https://pay.app-vendor.example/appPay/api/authorize/callback/alipay");
         public readonly string WECHATREDIRECTURL = @"https://www.app-vendor.example";
 
         public readonly string PACKAGE_NAME = @"windows.torlavex.screenrecorder";

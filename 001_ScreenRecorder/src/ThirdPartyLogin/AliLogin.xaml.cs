@@ -28,7 +28,7 @@ namespace ScreenRecorder.ThirdPartyLogin
 
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
-            _webBrowser.Navigate(string.Format("https://openauth.alipay.com/oauth2/publicAppAuthorize.htm?app_id={0}&scope=auth_user&redirect_uri={1}&state={2}", SettingService.Instance.ALIAPPID, Utils.UrlEncode(SettingService.Instance.ALIREDIRECTURL), _state));
+            _webBrowser.Navigate(SettingService.ServiceUrl(string.Format("https://openauth.alipay.com/oauth2/publicAppAuthorize.htm?app_id={0}&scope=auth_user&redirect_uri={1}&state={2}", SettingService.Instance.ALIAPPID, Utils.UrlEncode(SettingService.Instance.ALIREDIRECTURL), _state)));
         }
 
         private void _webBrowser_Navigated(object sender, System.Windows.Navigation.NavigationEventArgs e)

@@ -41,7 +41,7 @@ namespace ScreenRecorder.ThirdPartyLogin
 
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
-            _webBrowser.Navigate(string.Format("https://open.weixin.qq.com/connect/qrconnect?appid={0}&redirect_uri={1}&response_type=code&scope=snsapi_login&state={2}#wechat_redirect", SettingService.Instance.WECHATAPPID, Utils.UrlEncode(SettingService.Instance.WECHATREDIRECTURL), _state));
+            _webBrowser.Navigate(SettingService.ServiceUrl(string.Format("https://open.weixin.qq.com/connect/qrconnect?appid={0}&redirect_uri={1}&response_type=code&scope=snsapi_login&state={2}#wechat_redirect", SettingService.Instance.WECHATAPPID, Utils.UrlEncode(SettingService.Instance.WECHATREDIRECTURL), _state)));
         }
 
         private void _webBrowser_Navigated(object sender, System.Windows.Navigation.NavigationEventArgs e)
@@ -53,7 +53,7 @@ namespace ScreenRecorder.ThirdPartyLogin
         {
             // Only redirects to this prefix are inspected; every other navigation, including the
             // QR page itself, passes through untouched.
-            if (e.Uri != null && e.Uri.IsAbsoluteUri && e.Uri.AbsoluteUri.StartsWith("https://www.recorder-vendor.example/", StringComparison.OrdinalIgnoreCase))
+            if (e.Uri != null && e.Uri.IsAbsoluteUri && e.Uri.AbsoluteUri.StartsWith(SettingService.Instance.WECHATREDIRECTURL, StringComparison.OrdinalIgnoreCase))
             {
                 // Only the first "?" matters here since Uri.Query starts with it; values are not
                 // URL-decoded, so the state must match byte for byte.
