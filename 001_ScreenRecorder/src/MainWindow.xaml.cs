@@ -707,6 +707,14 @@ namespace ScreenRecorder
             AnalysisServices.SendNewDataBuriedPoint("录屏-更多页面");
         }
 
+        /// <summary>
+        /// 打开关于页面的链接
+        /// </summary>
+        private void Link_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            new LinkService().Link((sender as FrameworkElement).Tag as string);
+        }
+
         private void imgFAQ_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             faqGd.Visibility = Visibility.Visible;

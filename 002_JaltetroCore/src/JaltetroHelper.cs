@@ -1,9 +1,8 @@
 /*
  * Starts one Jaltetro.Core host process per ad, places each host inside the caller's main window
  * as the ad says, and drives it with the six-field WM_COPYDATA message that the host's MainWindow
- * parses: width, height, key, reply handle, delay and token. When a host sends its token back
- * after the delay, the message is sent again, so each ad is shown anew every delay seconds. Close
- * ends the hosts with WM_CLOSE.
+ * parses: width, height, key, reply handle, delay and token. The host answers with the token on
+ * the main window after the delay. Close ends the hosts with WM_CLOSE.
  */
 using System;
 using System.Collections.Generic;
@@ -12,7 +11,6 @@ using System.IO;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
-using System.Windows.Forms;
 
 namespace Jaltetro.Core
 {
@@ -28,25 +26,20 @@ namespace Jaltetro.Core
         public int Top { get; set; }
     }
 
-    public class JaltetroHelper : NativeWindow
+    public class JaltetroHelper
     {
         private const int WM_CLOSE = 0x0010;
         private const int WM_COPYDATA = 0x004A;
 
-        private readonly int seconds;
-        private readonly Dictionary<string, (JaltetroCore ad, Process host)> hosts = new Dictionary<string, (JaltetroCore, Process)>();
+        private readonly List<Process> hosts = new List<Process>();
 
         public JaltetroHelper(int seconds, JaltetroCore[] ads)
         {
-            this.seconds = seconds;
-            // The helper's own window receives the tokens the hosts send back.
-            CreateHandle(new CreateParams());
             IntPtr owner = Process.GetCurrentProcess().MainWindowHandle;
             foreach (JaltetroCore ad in ads)
             {
                 Process host = Process.Start(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Jaltetro.Core.exe"));
-                string token = Guid.NewGuid().ToString("N");
-                hosts.Add(token, (ad, host));
+                hosts.Add(host);
                 Task.Run(() =>
                 {
                     // The host hooks its messages once its window has loaded.
@@ -58,45 +51,22 @@ namespace Jaltetro.Core
                     Thread.Sleep(500);
                     Win32API.SetParent(host.MainWindowHandle, owner);
                     Win32API.MoveWindow(host.MainWindowHandle, ad.Left, ad.Top, ad.Width, ad.Height, true);
-                    Send(token);
+                    Win32API.COPYDATASTRUCT data = new Win32API.COPYDATASTRUCT();
+                    data.lpData = string.Format("{0} {1} {2} {3} {4} {5}", ad.Width, ad.Height, ad.ApplicationId, owner.ToInt32(), seconds, Guid.NewGuid().ToString("N"));
+                    data.cbData = Encoding.UTF8.GetBytes(data.lpData).Length + 1;
+                    Win32API.SendMessage(host.MainWindowHandle, WM_COPYDATA, 0, ref data);
                 });
             }
         }
 
-        private void Send(string token)
-        {
-            if (!hosts.TryGetValue(token, out var entry) || entry.host.HasExited)
-                return;
-            var (ad, host) = entry;
-            Win32API.COPYDATASTRUCT data = new Win32API.COPYDATASTRUCT();
-            data.lpData = string.Format("{0} {1} {2} {3} {4} {5}", ad.Width, ad.Height, ad.ApplicationId, Handle.ToInt32(), seconds, token);
-            data.cbData = Encoding.UTF8.GetBytes(data.lpData).Length + 1;
-            Win32API.SendMessage(host.MainWindowHandle, WM_COPYDATA, 0, ref data);
-        }
-
-        protected override void WndProc(ref Message m)
-        {
-            if (m.Msg == WM_COPYDATA)
-            {
-                var reply = (Win32API.COPYDATASTRUCT)m.GetLParam(typeof(Win32API.COPYDATASTRUCT));
-                if (reply.lpData != null && hosts.ContainsKey(reply.lpData))
-                {
-                    string token = reply.lpData;
-                    Task.Run(() => Send(token));
-                }
-            }
-            base.WndProc(ref m);
-        }
-
         public void Close()
         {
-            foreach (var (ad, host) in hosts.Values)
+            foreach (Process host in hosts)
             {
                 if (!host.HasExited)
                     Win32API.PostMessage(host.MainWindowHandle, WM_CLOSE, IntPtr.Zero, IntPtr.Zero);
             }
             hosts.Clear();
-            DestroyHandle();
         }
     }
 }

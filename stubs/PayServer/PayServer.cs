@@ -3,8 +3,8 @@
  * payment QR codes, account cancellation) and for the WeChat and Alipay sign-in pages, which are
  * billing and sign-in services that are not rebuilt. It checks each request's sign as the server
  * must (MD5 over noncestr, timestamp and the key, upper-cased), keeps its users in memory, and
- * never records a payment, so every account stays unpaid. The sign-in pages sign in one stand-in
- * user at once and redirect back with a code.
+ * never records a payment, so every account stays unpaid. The sign-in pages offer one link that
+ * signs in a stand-in user and leads back to the caller's redirect address with a code.
  *
  * Start: dotnet run --project stubs/PayServer -- http://localhost:5080/ KEY
  */
@@ -78,33 +78,26 @@ namespace PayServer
             HttpListenerResponse response = context.Response;
             try
             {
-                string redirect = Answer(context.Request, out object body);
-                if (redirect != null)
-                {
-                    response.Redirect(redirect);
-                }
-                else
-                {
-                    Write(response, 200, body);
-                }
+                string page = Answer(context.Request, out object body);
+                Write(response, 200, page ?? JsonConvert.SerializeObject(body), page != null ? "text/html" : "application/json");
             }
             catch (ArgumentException e)
             {
-                Write(response, 400, new { succ = false, statusCode = 400, msg = e.Message });
+                Write(response, 400, JsonConvert.SerializeObject(new { succ = false, statusCode = 400, msg = e.Message }), "application/json");
             }
             response.Close();
         }
 
-        private static void Write(HttpListenerResponse response, int status, object body)
+        private static void Write(HttpListenerResponse response, int status, string body, string contentType)
         {
-            byte[] data = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(body));
+            byte[] data = Encoding.UTF8.GetBytes(body);
             response.StatusCode = status;
-            response.ContentType = "application/json";
+            response.ContentType = contentType + "; charset=utf-8";
             response.OutputStream.Write(data, 0, data.Length);
         }
 
         /// <summary>
-        /// Returns the address to redirect to, or null with the JSON body in body.
+        /// Returns a sign-in page, or null with the JSON body in body.
         /// </summary>
         private string Answer(HttpListenerRequest request, out object body)
         {
@@ -113,12 +106,12 @@ namespace PayServer
             switch (request.Url.AbsolutePath)
             {
                 case "/connect/qrconnect":
-                    return query["redirect_uri"] + "?code=" + NewId() + "&state=" + query["state"];
+                    return SignInPage(query["redirect_uri"] + "?code=" + NewId() + "&state=" + query["state"]);
                 case "/sns/oauth2/access_token":
                     body = new { access_token = NewId(), openid = "stand-in-wechat-" + query["appid"] };
                     return null;
                 case "/oauth2/publicAppAuthorize.htm":
-                    return query["redirect_uri"] + "?auth_code=" + NewId() + "&state=" + query["state"];
+                    return SignInPage(query["redirect_uri"] + "?auth_code=" + NewId() + "&state=" + query["state"]);
                 case "/appPay/api/authorize/callback/alipay":
                     body = new { user_id = "stand-in-alipay-" + query["app_id"] };
                     return null;
@@ -154,12 +147,12 @@ namespace PayServer
                     body = new { succ = true, statusCode = 200 };
                     break;
                 case "/appPay/api/alipay/order/getQrCode":
-                    string aliOrder = NewId();
-                    body = new { succ = true, statusCode = 200, data = new { code = "10000", out_trade_no = aliOrder, qr_code = "stand-in-pay:alipay:" + aliOrder + ":" + json["total_amount"] } };
+                    string aliOrder = NewOrder();
+                    body = new { succ = true, statusCode = 200, data = new { code = "10000", out_trade_no = aliOrder, qr_code = "standin://alipay/" + aliOrder } };
                     break;
                 case "/appPay/api/weixin/order/getQrCode":
-                    string wxOrder = NewId();
-                    body = new { succ = true, statusCode = 200, data = new { outTradeId = wxOrder, code_url = "stand-in-pay:wechat:" + wxOrder + ":" + json["total_fee"], trade_type = "NATIVE" } };
+                    string wxOrder = NewOrder();
+                    body = new { succ = true, statusCode = 200, data = new { outTradeId = wxOrder, code_url = "standin://wechat/" + wxOrder, trade_type = "NATIVE" } };
                     break;
                 default:
                     throw new ArgumentException("unknown address " + request.Url.AbsolutePath);
@@ -183,6 +176,19 @@ namespace PayServer
             string token = NewId();
             tokens[token] = userId;
             return new { succ = true, statusCode = "200", data = new { userId, accessToken = token, isR = false, overdue = false }, time = DateTimeOffset.Now.ToUnixTimeMilliseconds().ToString() };
+        }
+
+        private static string SignInPage(string back)
+        {
+            return "<html><body><a href=\"" + WebUtility.HtmlEncode(back) + "\">Sign in as the stand-in user</a></body></html>";
+        }
+
+        /// <summary>
+        /// Short, so that the payment link fits the small QR code the pay window draws.
+        /// </summary>
+        private static string NewOrder()
+        {
+            return NewId().Substring(0, 16);
         }
 
         private static string NewId()

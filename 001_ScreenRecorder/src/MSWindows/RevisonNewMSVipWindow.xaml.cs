@@ -1,5 +1,4 @@
 using ScreenRecorder.Classes;
-using ScreenRecorder.ViewModels.VIP;
 using System.Globalization;
 using System.Windows;
 using System.Windows.Input;
@@ -15,11 +14,6 @@ namespace ScreenRecorder.MSWindows
         public RevisonNewMSVipWindow()
         {
             InitializeComponent();
-        }
-
-        private void Window_Loaded(object sender, RoutedEventArgs e)
-        {
-            (DataContext as MSVipWindowViewModel)?.LoadedCommand.Execute(null);
         }
 
         /// <summary>
