@@ -11,6 +11,8 @@ using System.IO;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
+using System.Windows;
+using System.Windows.Interop;
 
 namespace Jaltetro.Core
 {
@@ -35,7 +37,7 @@ namespace Jaltetro.Core
 
         public JaltetroHelper(int seconds, JaltetroCore[] ads)
         {
-            IntPtr owner = Process.GetCurrentProcess().MainWindowHandle;
+            IntPtr owner = new WindowInteropHelper(Application.Current.MainWindow).Handle;
             foreach (JaltetroCore ad in ads)
             {
                 Process host = Process.Start(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Jaltetro.Core.exe"));
