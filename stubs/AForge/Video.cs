@@ -27,8 +27,9 @@ namespace AForge.Video
     /// </summary>
     public abstract class FrameSource
     {
+        private readonly object gate = new object();
         private Thread thread;
-        private volatile bool stopping;
+        private bool stopping;
 
         public event NewFrameEventHandler NewFrame;
 
@@ -36,32 +37,55 @@ namespace AForge.Video
 
         protected abstract Bitmap NextFrame();
 
+        /// <summary>
+        /// Starts the loop, or keeps a loop that was only signalled to stop running.
+        /// </summary>
         public void Start()
         {
-            if (thread != null && thread.IsAlive)
-                return;
-            stopping = false;
-            thread = new Thread(Run) { IsBackground = true };
-            thread.Start();
+            lock (gate)
+            {
+                stopping = false;
+                if (thread == null)
+                {
+                    thread = new Thread(Run) { IsBackground = true };
+                    thread.Start();
+                }
+            }
         }
 
         public void SignalToStop()
         {
-            stopping = true;
+            lock (gate)
+            {
+                stopping = true;
+            }
         }
 
         public void Stop()
         {
-            SignalToStop();
-            if (thread != null && thread != Thread.CurrentThread)
-                thread.Join();
+            Thread running;
+            lock (gate)
+            {
+                stopping = true;
+                running = thread;
+            }
+            if (running != null && running != Thread.CurrentThread)
+                running.Join();
         }
 
         private void Run()
         {
             Stopwatch watch = new Stopwatch();
-            while (!stopping)
+            while (true)
             {
+                lock (gate)
+                {
+                    if (stopping)
+                    {
+                        thread = null;
+                        return;
+                    }
+                }
                 watch.Restart();
                 using (Bitmap frame = NextFrame())
                 {

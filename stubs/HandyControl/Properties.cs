@@ -1,5 +1,6 @@
 /*
- * Maps the HandyControl XAML namespace onto the stand-in controls of this folder.
+ * Part of the stand-in for HandyControl: maps its XAML namespace onto the stand-in controls of
+ * this folder.
  */
 using System.Windows.Markup;
 
