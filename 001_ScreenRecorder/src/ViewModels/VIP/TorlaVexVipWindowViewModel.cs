@@ -264,7 +264,7 @@ namespace ScreenRecorder.ViewModels.VIP
                     if (responseInfo.isR)
                     {
                         //上报支付 NetPowAnalysis
-                        NetPowAnalysisManager.ReportPurchase((PurchaseEventParamModel.PurchaseCategory)SelectedProduct.ThisProduct.buyCount, (int)SelectedProduct.ThisProduct.price * 100, "CNY"
+                        NetPowAnalysisManager.ReportPurchase((PurchaseEventParamModel.PurchaseCategory)SelectedProduct.ThisProduct.buyCount, (int)(SelectedProduct.ThisProduct.price * 100), "CNY"
                         , DataBuriedPointSingleton.GetInstance.SelectedPayment, DataBuriedPointSingleton.GetInstance.OrderNumber, true);
 
                         //计算购买成功
