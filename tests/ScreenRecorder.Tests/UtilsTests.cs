@@ -17,6 +17,12 @@ namespace ScreenRecorder.Tests
         }
 
         [Fact]
+        public void UrlEncode_EscapesEveryUtf8ByteInLowerCaseHex()
+        {
+            Assert.Equal("%41%2f%c3%a9", Utils.UrlEncode("A/é"));
+        }
+
+        [Fact]
         public void CountSize_ChangesUnitAtEachPowerOf1024()
         {
             CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
