@@ -17,13 +17,10 @@ namespace AForge.Video.DirectShow
 
     public class FilterInfo
     {
-        public FilterInfo(string name, string monikerString)
+        public FilterInfo(string monikerString)
         {
-            Name = name;
             MonikerString = monikerString;
         }
-
-        public string Name { get; }
 
         public string MonikerString { get; }
     }
@@ -33,7 +30,7 @@ namespace AForge.Video.DirectShow
         public FilterInfoCollection(Guid category)
         {
             if (category == FilterCategory.VideoInputDevice)
-                Add(new FilterInfo("Stand-in camera", "stand-in-camera"));
+                Add(new FilterInfo("stand-in-camera"));
         }
     }
 

@@ -15,7 +15,6 @@ namespace AForge.Video.FFMPEG
 {
     public enum VideoCodec
     {
-        Default,
         MPEG4
     }
 

@@ -58,11 +58,6 @@ namespace PayServer
             listener.BeginGetContext(OnContext, null);
         }
 
-        public void Stop()
-        {
-            listener.Close();
-        }
-
         private void OnContext(IAsyncResult result)
         {
             HttpListenerContext context;
