@@ -52,8 +52,7 @@ namespace MicrosoftStoreServices.Shared
         /// <param name="intPtr"></param>
         public static void InitOwernWindow(nint intPtr)
         { 
-            var initWindow =(IInitializeWithWindow)(object)storeContext;
-            initWindow.Initialize(intPtr);
+            WinRT.Interop.InitializeWithWindow.Initialize(storeContext, intPtr);
         }
 
         /// <summary>

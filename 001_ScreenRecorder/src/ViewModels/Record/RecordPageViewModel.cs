@@ -33,8 +33,8 @@ namespace ScreenRecorder.ViewModels.Record
         private const string MICROPHONR_STR = "microphone.wav";
         private const string SCREENRECORDERFILES_STR = "ScreenRecorderFiles";
 
-        private bool speakerCompleted = false;
-        private bool microphoneCompleted = false;
+        private volatile bool speakerCompleted = false;
+        private volatile bool microphoneCompleted = false;
 
         Rectangle RecordRegion;
         VideoFileWriter VideoWriter;
