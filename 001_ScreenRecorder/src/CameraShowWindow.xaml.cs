@@ -27,7 +27,8 @@ namespace ScreenRecorder
     public partial class CameraShowWindow : Window
     {
         /// <summary>
-        /// Static, so every instance shares this lock; it guards opening and closing the writer.
+        /// Static, so every instance shares this lock; it guards opening, writing and closing the
+        /// writer.
         /// </summary>
         private static readonly object obj = new object();
         private AForge.Video.DirectShow.VideoCaptureDevice Camera;
@@ -111,8 +112,12 @@ namespace ScreenRecorder
                     // stamped at 8 s.
                     TimeSpan span = DateTime.Now - beginTime - parseSpan;
                     // The writer is null before StartRecord and after StopRecord, so frames in
-                    // those periods are skipped, and write errors are caught and dropped.
-                    VideoWriter?.WriteVideoFrame(eventArgs.Frame, span);
+                    // those periods are skipped, and write errors are caught and dropped. The lock
+                    // keeps StopRecord from closing the writer during a write.
+                    lock (obj)
+                    {
+                        VideoWriter?.WriteVideoFrame(eventArgs.Frame, span);
+                    }
                     try
                     {
                         GC.Collect();

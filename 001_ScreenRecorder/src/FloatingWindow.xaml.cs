@@ -36,7 +36,8 @@ namespace ScreenRecorder
             Loaded += FloatingWindow_Loaded;
 
             // The window has not been shown yet, so the handle here is still zero and
-            // Screen.FromHandle falls back to the primary screen.
+            // Screen.FromHandle falls back to the primary screen; Loaded and each drag take the
+            // screen the window is on.
             IntPtr handle = new WindowInteropHelper(this).Handle;
             CurrentScreen = System.Windows.Forms.Screen.FromHandle(handle);
             //调整位置时需要考虑dpi问题，如果不考虑则右侧有时会看不到
@@ -57,9 +58,9 @@ namespace ScreenRecorder
             // If the right edge touches the screen edge, the window is pushed right one DIP at a
             // time until about 30 physical pixels stay on screen. It is then narrowed to 30 so
             // only a tab shows.
-            if (Utils.DpiRatio() * (Left + ActualWidth) + 1 >= CurrentScreen.Bounds.Width)
+            if (Utils.DpiRatio() * (Left + ActualWidth) + 1 >= CurrentScreen.Bounds.Right)
             {
-                while (Utils.DpiRatio() * Left <= CurrentScreen.Bounds.Width - 30)
+                while (Utils.DpiRatio() * Left <= CurrentScreen.Bounds.Right - 30)
                 {
                     Left += 1;
                 }
@@ -82,7 +83,7 @@ namespace ScreenRecorder
             Width = 322;
             // Once widened to show the controls, the window is moved left until it fits on screen
             // again. ActualWidth may still hold the old width until layout runs.
-            while (Utils.DpiRatio() * Left > CurrentScreen.Bounds.Width - Utils.DpiRatio() * ActualWidth + 10)
+            while (Utils.DpiRatio() * Left > CurrentScreen.Bounds.Right - Utils.DpiRatio() * ActualWidth + 10)
             {
                 Left += -1;
             }
@@ -111,6 +112,7 @@ namespace ScreenRecorder
         private void FloatingWindow_Loaded(object sender, RoutedEventArgs e)
         {
             WindowInteropHelper windowInteropHelper = new WindowInteropHelper(this);
+            CurrentScreen = System.Windows.Forms.Screen.FromHandle(windowInteropHelper.Handle);
             // -20 is GWL_EXSTYLE and 0x80 is WS_EX_TOOLWINDOW, which keeps the toolbar out of
             // Alt+Tab.
             int exStyle = (int)Utils.GetWindowLong(windowInteropHelper.Handle, (int)-20);
@@ -122,9 +124,9 @@ namespace ScreenRecorder
                 Thread.Sleep(3000);
                 Dispatcher.Invoke(() =>
                 {
-                    if (Utils.DpiRatio() * (Left + ActualWidth) + 11 >= CurrentScreen.Bounds.Width)
+                    if (Utils.DpiRatio() * (Left + ActualWidth) + 11 >= CurrentScreen.Bounds.Right)
                     {
-                        while (Utils.DpiRatio() * Left <= CurrentScreen.Bounds.Width - 30)
+                        while (Utils.DpiRatio() * Left <= CurrentScreen.Bounds.Right - 30)
                         {
                             Left += 1;
                         }
@@ -139,7 +141,7 @@ namespace ScreenRecorder
         {
             bdControl.Visibility = Visibility.Visible;
             Width = 322;
-            while (Utils.DpiRatio() * Left > CurrentScreen.Bounds.Width - Utils.DpiRatio() * ActualWidth + 10)
+            while (Utils.DpiRatio() * Left > CurrentScreen.Bounds.Right - Utils.DpiRatio() * ActualWidth + 10)
             {
                 Left += -1;
             }
@@ -153,9 +155,9 @@ namespace ScreenRecorder
                 return;
             }
             bdControl.Visibility = Visibility.Collapsed;
-            if (Utils.DpiRatio() * (Left + ActualWidth) + 1 >= CurrentScreen.Bounds.Width)
+            if (Utils.DpiRatio() * (Left + ActualWidth) + 1 >= CurrentScreen.Bounds.Right)
             {
-                while (Utils.DpiRatio() * Left <= CurrentScreen.Bounds.Width - 30)
+                while (Utils.DpiRatio() * Left <= CurrentScreen.Bounds.Right - 30)
                 {
                     Left += 1;
                 }
@@ -180,6 +182,7 @@ namespace ScreenRecorder
             {
                 isMouseDown = true;
                 DragMove();
+                CurrentScreen = System.Windows.Forms.Screen.FromHandle(new WindowInteropHelper(this).Handle);
             }
             catch (Exception) { }
         }

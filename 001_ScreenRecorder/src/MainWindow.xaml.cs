@@ -747,9 +747,9 @@ namespace ScreenRecorder
             SettingService.Instance.jaltetroHelper?.Close();
             if (!SettingService.Instance.VIPState && SettingService.Instance.State == RecorderState.NotRecording)
             {
-                // The layout work is queued at Loaded priority so that ActualWidth reflects the
-                // widened window before the right ad's Left is computed. Example: at 1128 width
-                // and 1.0 DPI ratio, Left is 968.
+                // The layout work is queued at Loaded priority. The right ad's Left is computed
+                // from the Width just set, as layout has not yet run for it. Example: at 1128
+                // width and 1.0 DPI ratio, Left is 968.
                 Task.Run(() =>
                 {
                     Dispatcher.Invoke(new Action(() =>
@@ -775,7 +775,7 @@ namespace ScreenRecorder
                                 ApplicationId = "YOUR_JALTETRO_APP_ID",
                                 Width = 160,
                                 Height = 600,
-                                Left = (int)(ActualWidth * Utils.DpiRatio()) - 160,
+                                Left = (int)(this.Width * Utils.DpiRatio()) - 160,
                                 Top = 0
                             },
                         });

@@ -103,8 +103,8 @@ namespace Jaltetro.Core
         }
 
         /// <summary>
-        /// Sizes the window to the ad, then adds a new host with a new BannerAds to the grid on
-        /// every call.
+        /// Sizes the window to the ad, then replaces the host and its BannerAds in the grid with
+        /// new ones on every call.
         /// </summary>
         void HostLeftSetting()
         {
@@ -112,6 +112,13 @@ namespace Jaltetro.Core
             this.Height = heightAds;
             this.UpdateLayout();
 
+            if (host != null)
+            {
+                // Unhooked first, so disposing the old ad does not rebuild it once more.
+                ads.Disposed -= AdsLeft_Disposed;
+                mainGrid.Children.Remove(host);
+                host.Dispose();
+            }
             host = new WindowsFormsHost();
             host.Width = widthAds;
             host.Height = heightAds;

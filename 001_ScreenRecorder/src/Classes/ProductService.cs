@@ -98,9 +98,9 @@ namespace ScreenRecorder.Classes
                 // Products.json must sit in the application base directory. A missing or malformed
                 // file throws before the loop starts, so no products are added.
                 var result = Newtonsoft.Json.JsonConvert.DeserializeObject<IEnumerable<ProductModel>>(File.ReadAllText(System.AppDomain.CurrentDomain.BaseDirectory + "\\Products.json"));
-                // The language is read once per load and matched by exact key, so under fr-CA a
-                // product without an fr-CA entry shows its en-US text. Every product must
-                // therefore carry an en-US entry.
+                // The language is read once per load and matched by exact key, so a product
+                // without an entry for it shows its en-US text. Every product must therefore
+                // carry an en-US entry.
                 string region = SettingService.Instance.Language;
                 foreach (ProductModel product in result)
                 {

@@ -311,11 +311,12 @@ namespace ScreenRecorder.Classes
                 _language = value;
                 // Only the part before the first hyphen is matched, and by substring. For fr-CA
                 // the region fr selects the first listed language whose RegionCode contains fr,
-                // and _language still keeps fr-CA. It becomes en-US only when no RegionCode
-                // contains the region at all.
+                // and _language becomes that language's fr-FR. It becomes en-US only when no
+                // RegionCode contains the region at all.
                 var region = value.Split('-')[0];
                 var newItem =
                     LanguageList.FirstOrDefault(item => item.RegionCode.Contains(region)) as LanguageModel;
+                _language = newItem?.RegionCode ?? _language;
                 if (newItem == null)
                 {
                     _language = "en-US";
@@ -361,7 +362,7 @@ namespace ScreenRecorder.Classes
 
                 // Listeners such as ProductService are notified after the resources are switched,
                 // so anything they read from resources already sees the new language.
-                LanguageChangedHandler?.Invoke(value);
+                LanguageChangedHandler?.Invoke(_language);
 
                 OnPropertyChanged("Language");
             }

@@ -109,12 +109,12 @@ namespace ScreenRecorder.Pages
                     CancelEditing(tbHotKey, SettingService.Instance.HotkeyModel);
                     break;
                 // With Alt held WPF reports Key.System and the real key in SystemKey, so Alt
-                // combinations arrive here with Alt as the only modifier passed on.
+                // combinations arrive here with every held modifier passed on.
                 case Key.System:
                     if (E.SystemKey == Key.LeftAlt || E.SystemKey == Key.RightAlt)
                         tbHotKey.Text = "Alt + ...";
                     else
-                        HotkeyEdited(SettingService.Instance.HotkeyModel, tbHotKey, E.SystemKey, Modifiers.Alt);
+                        HotkeyEdited(SettingService.Instance.HotkeyModel, tbHotKey, E.SystemKey, (Modifiers)E.KeyboardDevice.Modifiers);
                     break;
 
                 default:
@@ -170,7 +170,7 @@ namespace ScreenRecorder.Pages
                         tbHotKey2.Text = "Alt + ...";
                     else
                         HotkeyEdited(SettingService.Instance.ScreenshotsHotkeyModel, tbHotKey2, E.SystemKey,
-                            Modifiers.Alt);
+                            (Modifiers)E.KeyboardDevice.Modifiers);
                     break;
 
                 default:
@@ -311,7 +311,7 @@ namespace ScreenRecorder.Pages
                     if (E.SystemKey == Key.LeftAlt || E.SystemKey == Key.RightAlt)
                         tbHotKey1.Text = "Alt + ...";
                     else
-                        HotkeyEdited(SettingService.Instance.PauseResumeRecord, tbHotKey1, E.SystemKey, Modifiers.Alt);
+                        HotkeyEdited(SettingService.Instance.PauseResumeRecord, tbHotKey1, E.SystemKey, (Modifiers)E.KeyboardDevice.Modifiers);
                     break;
 
                 default:

@@ -54,8 +54,15 @@ namespace ScreenRecorder.ThirdPartyLogin
                     parameters.Add("app_id", SettingService.Instance.ALIAPPID);
                     parameters.Add("auth_code", code.Substring("auth_code=".Length));
                     var response = JsonConvert.DeserializeObject<Dictionary<string, string>>(Utils.Get(SettingService.Instance.ALIREDIRECTURL, parameters));
+                    string userId = response?.GetValueOrDefault("user_id");
+                    if (string.IsNullOrEmpty(userId))
+                    {
+                        Controls.MesgBox.ShowDialog(LanguageHelper.GetValue("LoginFail"), this);
+                        this.DialogResult = false;
+                        return;
+                    }
                     SettingService.Instance.NPUser = new TorlaVexUser();
-                    SettingService.Instance.NPUser.realUserId = response["user_id"];
+                    SettingService.Instance.NPUser.realUserId = userId;
                     this.DialogResult = true;
                 }
             }

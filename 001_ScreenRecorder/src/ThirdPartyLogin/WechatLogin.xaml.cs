@@ -80,9 +80,15 @@ namespace ScreenRecorder.ThirdPartyLogin
                             parameters.Add("secret", SettingService.Instance.WECHATSECRET);
                             parameters.Add("code", code);
                             parameters.Add("grant_type", "authorization_code");
-                            // A failed or unexpected response can leave wXLoginResponse null,
-                            // which the next lines dereference.
+                            // An empty or error reply gives no openid; the login then fails
+                            // with a message and a false result.
                             WXLoginResponse wXLoginResponse =JsonConvert.DeserializeObject<WXLoginResponse>( Utils.Get(SettingService.Instance.WECHATLOGINURL, parameters));
+                            if (string.IsNullOrEmpty(wXLoginResponse?.openid))
+                            {
+                                Controls.MesgBox.ShowDialog(LanguageHelper.GetValue("LoginFail"), this);
+                                this.DialogResult = false;
+                                return;
+                            }
                             SettingService.Instance.NPUser= new Classes.TorlaVexUser();
                             SettingService.Instance.NPUser.realUserId = wXLoginResponse.openid;
                             // Setting DialogResult closes the window, so a second "code" pair in

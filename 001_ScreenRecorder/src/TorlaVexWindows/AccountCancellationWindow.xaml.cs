@@ -39,14 +39,16 @@ namespace ScreenRecorder.TorlaVexWindows
         {
             if (tbConfirm.Text == LanguageHelper.GetValue("AccountCancellationContent14"))
             {
-                // Any failure of the request is swallowed, so the dialog still reports true and
-                // closes whether or not the server accepted the deletion.
+                // A failed request is reported and the dialog stays open; only a sent request
+                // reports true and closes.
                 try
                 {
                     DoCancellation();
                 }
                 catch (Exception ex)
                 {
+                    Controls.MesgBox.ShowDialog(LanguageHelper.GetValue("NetWorkError"), this);
+                    return;
                 }
 
                 this.DialogResult = true;
@@ -72,8 +74,7 @@ namespace ScreenRecorder.TorlaVexWindows
             parameters.head.packagename = parameters.packageName;
             parameters.head.versioncode = SettingService.Instance.appVersion;
             string body = JsonConvert.SerializeObject(parameters);
-            // The response is read but not inspected; success is decided by the caller, not by the
-            // server reply.
+            // The response is read but not inspected; a failed request throws to the caller.
             string responseText = Utils.SendHttpRequest(SettingService.Instance.ACCOUNT_CANCELLATIONURL, body, "application/json");
         }
 

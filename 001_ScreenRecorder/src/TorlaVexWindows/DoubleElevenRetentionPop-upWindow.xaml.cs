@@ -19,6 +19,8 @@ namespace ScreenRecorder.TorlaVexWindows
         public DoubleElevenRetentionPop_upWindow()
         {
             InitializeComponent();
+            // However the popup closes, its countdown stops with it.
+            Closed += (sender, e) => dispatcherTimer?.Stop();
         }
 
         private void Window_Loaded(object sender, RoutedEventArgs e)

@@ -498,6 +498,7 @@ namespace ScreenRecorder.ViewModels.Record
             }
             catch (Exception ex)
             {
+                MesgBox.ShowDialog(LanguageHelper.GetValue("ScreenshotFail"), SettingService.Instance.Main);
             }
         }
         public void DoRecord(string starSource)
@@ -725,11 +726,15 @@ namespace ScreenRecorder.ViewModels.Record
                         Utils.CURSORINFO ci;
                         ci.cbSize = Marshal.SizeOf(typeof(Utils.CURSORINFO));
                         Utils.GetCursorInfo(out ci);
-                        System.Windows.Forms.Cursor cur = new System.Windows.Forms.Cursor(ci.hCursor);
-                        // The cursor position is in virtual-screen coordinates, so the screen
-                        // origin is subtracted to place it in the frame. Full-screen frames start
-                        // at that origin.
-                        cur.Draw(Graphics.FromImage(e.Frame), new System.Drawing.Rectangle(System.Windows.Forms.Cursor.Position.X - CurrentScreen.Bounds.X, System.Windows.Forms.Cursor.Position.Y - CurrentScreen.Bounds.Y, cur.Size.Width, cur.Size.Height));
+                        // A hidden cursor has no handle, and the frame is then written without it.
+                        if (ci.hCursor != IntPtr.Zero)
+                        {
+                            System.Windows.Forms.Cursor cur = new System.Windows.Forms.Cursor(ci.hCursor);
+                            // The cursor position is in virtual-screen coordinates, so the screen
+                            // origin is subtracted to place it in the frame. Full-screen frames start
+                            // at that origin.
+                            cur.Draw(Graphics.FromImage(e.Frame), new System.Drawing.Rectangle(System.Windows.Forms.Cursor.Position.X - CurrentScreen.Bounds.X, System.Windows.Forms.Cursor.Position.Y - CurrentScreen.Bounds.Y, cur.Size.Width, cur.Size.Height));
+                        }
                     }
                     // The silent loop is restarted if playback has stopped, for example after a
                     // device change, so loopback keeps delivering data.
@@ -791,7 +796,7 @@ namespace ScreenRecorder.ViewModels.Record
                 if (SettingService.Instance.VideoFormat != "GIF")
                 {
                     //配置进度事件
-                    Utils.InitResolutionProgress += (TimeSpan e) =>
+                    Utils.InitResolutionProgress = (TimeSpan e) =>
                     {
                         GalaSoft.MvvmLight.Threading.DispatcherHelper.CheckBeginInvokeOnUI(() =>
                         {
@@ -803,7 +808,7 @@ namespace ScreenRecorder.ViewModels.Record
 
                    
 
-                    Utils.CompoundProgress += (TimeSpan e) =>
+                    Utils.CompoundProgress = (TimeSpan e) =>
                     {
                         GalaSoft.MvvmLight.Threading.DispatcherHelper.CheckBeginInvokeOnUI(() =>
                         {
@@ -813,7 +818,7 @@ namespace ScreenRecorder.ViewModels.Record
                         });
                     };
                 }else{
-                    Utils.Convert2GifProgress += (TimeSpan e) =>
+                    Utils.Convert2GifProgress = (TimeSpan e) =>
                     {
                         GalaSoft.MvvmLight.Threading.DispatcherHelper.CheckBeginInvokeOnUI(() =>
                         {
@@ -1374,13 +1379,13 @@ namespace ScreenRecorder.ViewModels.Record
             // count and then each lower count until a capturer can actually start.
             int channelCount = selectedCatpureDevice.AudioClient.MixFormat.Channels; //get the number of channels because there is a BUG about it while creating the waveFormat
 
-            // Each candidate is started and stopped once as a probe. The first count that starts
-            // without throwing is kept. If every count down to 1 fails, channelCount reaches 0.
+            // Each candidate is started, stopped and disposed once as a probe. The first count that
+            // starts without throwing is kept. If every count down to 1 fails, channelCount reaches 0.
             while (channelCount > 0) //Try to find the right number of channels of the device, the entire/right number of channels can't be determined by API. 
             {
                 try
                 {
-                    WasapiSystemSoundCapturer tempCapturer = new WasapiSystemSoundCapturer(selectedCatpureDevice, true, channelCount);
+                    using WasapiSystemSoundCapturer tempCapturer = new WasapiSystemSoundCapturer(selectedCatpureDevice, true, channelCount);
 
                     tempCapturer.StartRecording(); //if this pass, it will be the capturer, if it don't, the catch will try another channelCount
                     tempCapturer.StopRecording();
@@ -1395,7 +1400,7 @@ namespace ScreenRecorder.ViewModels.Record
 
             if (channelCount == 0) throw new Exception("Unable to record the operating system sound."); //Well, it can be a problem with some audio device, driver, etc... Nothing that we can do.
             // A fresh capturer is built with the working channel count. The probe instance has
-            // already been started and stopped.
+            // already been started, stopped and disposed.
             return new WasapiSystemSoundCapturer(selectedCatpureDevice, true, channelCount);
         }
     }
