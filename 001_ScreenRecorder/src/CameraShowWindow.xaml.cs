@@ -75,10 +75,10 @@ namespace ScreenRecorder
             this.Width = wRatio;
             this.Height = hRatio;
 
-            // The position is computed from the working area's width and height only, not from its
-            // Left or Top, and leaves a 10-pixel margin.
-            this.Left = thisScreen.WorkingArea.Width - this.Width - 10;
-            this.Top = thisScreen.WorkingArea.Height - this.Height - 10;
+            // The position is computed from the working area's right and bottom edges, so it lands
+            // on that screen, and leaves a 10-pixel margin.
+            this.Left = thisScreen.WorkingArea.Right - this.Width - 10;
+            this.Top = thisScreen.WorkingArea.Bottom - this.Height - 10;
         }
 
         #region 摄像头相关方法

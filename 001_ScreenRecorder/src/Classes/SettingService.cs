@@ -121,9 +121,8 @@ namespace ScreenRecorder.Classes
         }
 
         /// <summary>
-        /// Raised by the Language setter with the value that was requested, not the corrected one.
-        /// Listeners may therefore receive a code such as fr-CA even when the en-US dictionary was
-        /// the one loaded.
+        /// Raised by the Language setter with the corrected code, the one whose dictionary was
+        /// loaded, not the value that was requested.
         /// </summary>
         public event LanguageChangedEvent LanguageChangedHandler;
         public delegate void LanguageChangedEvent(string region);
@@ -609,11 +608,12 @@ namespace ScreenRecorder.Classes
             if (File.Exists(Instance.newConfigPath))
             {
                 // Any read or JSON failure lands in the catch, which overwrites the file with
-                // defaults, so a damaged file is replaced and its contents are lost.
+                // defaults, so a damaged file is replaced and its contents are lost. An empty or
+                // blank file deserializes to null and is treated as damaged too.
                 try
                 {
                     string result = File.ReadAllText(Instance.newConfigPath);
-                    configModel = JsonConvert.DeserializeObject<AppConfig>(result);
+                    configModel = JsonConvert.DeserializeObject<AppConfig>(result) ?? throw new JsonSerializationException("The config file is empty.");
                 }
                 catch (Exception e)
                 {

@@ -489,8 +489,8 @@ namespace ScreenRecorder.Classes
                 BindingFlags.SetProperty, null, browser, new object[] { hide });
         }
         /// <summary>
-        /// Percent-encodes every UTF-8 byte, letters included, using lowercase hex from
-        /// Convert.ToString. For example, "A" gives "%41".
+        /// Percent-encodes every UTF-8 byte, letters included, as two lowercase hex digits. For
+        /// example, "A" gives "%41" and a tab gives "%09".
         /// </summary>
         public static string UrlEncode(string str)
         {
@@ -498,7 +498,7 @@ namespace ScreenRecorder.Classes
             byte[] bytes = Encoding.UTF8.GetBytes(str);
             for (int i = 0; i < bytes.Length; i++)
             {
-                builder.Append("%" + Convert.ToString(bytes[i], 16));
+                builder.Append("%" + bytes[i].ToString("x2"));
             }
             return builder.ToString();
         }
@@ -535,6 +535,8 @@ namespace ScreenRecorder.Classes
             }
             catch (WebException WE)
             {
+                // A failure with no response (DNS, refused connection, timeout) is rethrown as is.
+                if (WE.Response == null) throw;
                 string result = "";
                 using (WebResponse response = WE.Response)
                 {

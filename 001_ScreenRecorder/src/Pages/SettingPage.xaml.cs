@@ -66,7 +66,7 @@ namespace ScreenRecorder.Pages
         private void tbChange_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             AnalysisServices.SendNewDataBuriedPoint("录屏-设置页面-选择存储位置");
-            System.Windows.Forms.FolderBrowserDialog f = new System.Windows.Forms.FolderBrowserDialog();
+            using System.Windows.Forms.FolderBrowserDialog f = new System.Windows.Forms.FolderBrowserDialog();
             f.ShowDialog();
 
             if (string.IsNullOrWhiteSpace(f.SelectedPath)) return;
@@ -263,7 +263,7 @@ namespace ScreenRecorder.Pages
         /// </summary>
         private void tbChange_Click(object sender, RoutedEventArgs e)
         {
-            System.Windows.Forms.FolderBrowserDialog f = new System.Windows.Forms.FolderBrowserDialog();
+            using System.Windows.Forms.FolderBrowserDialog f = new System.Windows.Forms.FolderBrowserDialog();
             f.ShowDialog();
 
             if (string.IsNullOrWhiteSpace(f.SelectedPath)) return;
@@ -274,14 +274,14 @@ namespace ScreenRecorder.Pages
         }
 
         /// <summary>
-        /// Clearing unregisters the start/stop hotkey and stores an empty string, which the
-        /// language handler shows as "None".
+        /// Clearing unregisters the start/stop hotkey and sets its key to none, so Escape shows
+        /// "None" too, and stores an empty string, which the language handler shows as "None".
         /// </summary>
         private void Image_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             tbHotKey.Text = LanguageHelper.GetValue("None");
             imgClose.Visibility = Visibility.Collapsed;
-            SettingService.Instance.HotkeyModel?.Unregister();
+            SettingService.Instance.HotkeyModel?.Change(System.Windows.Forms.Keys.None, Modifiers.None);
             SettingService.Instance.Hotkey = "";
             SaveConfig();
         }
@@ -341,7 +341,7 @@ namespace ScreenRecorder.Pages
         {
             tbHotKey1.Text = LanguageHelper.GetValue("None");
             imgClose1.Visibility = Visibility.Collapsed;
-            SettingService.Instance.PauseResumeRecord?.Unregister();
+            SettingService.Instance.PauseResumeRecord?.Change(System.Windows.Forms.Keys.None, Modifiers.None);
             SettingService.Instance.PauseResumeRecordHotkey = "";
             SaveConfig();
         }
@@ -350,7 +350,7 @@ namespace ScreenRecorder.Pages
         {
             tbHotKey2.Text = LanguageHelper.GetValue("None");
             imgClose2.Visibility = Visibility.Collapsed;
-            SettingService.Instance.ScreenshotsHotkeyModel?.Unregister();
+            SettingService.Instance.ScreenshotsHotkeyModel?.Change(System.Windows.Forms.Keys.None, Modifiers.None);
             SettingService.Instance.ScreenshotHotkey = "";
             SaveConfig();
         }

@@ -39,8 +39,8 @@ namespace ScreenRecorder.TorlaVexWindows
         {
             if (tbConfirm.Text == LanguageHelper.GetValue("AccountCancellationContent14"))
             {
-                // A failed request is reported and the dialog stays open; only a sent request
-                // reports true and closes.
+                // A failed or refused request is reported and the dialog stays open; only a
+                // request the server accepts reports true and closes.
                 try
                 {
                     DoCancellation();
@@ -74,8 +74,9 @@ namespace ScreenRecorder.TorlaVexWindows
             parameters.head.packagename = parameters.packageName;
             parameters.head.versioncode = SettingService.Instance.appVersion;
             string body = JsonConvert.SerializeObject(parameters);
-            // The response is read but not inspected; a failed request throws to the caller.
+            // A failed request, or a reply whose succ is not true, throws to the caller.
             string responseText = Utils.SendHttpRequest(SettingService.Instance.ACCOUNT_CANCELLATIONURL, body, "application/json");
+            if (JsonConvert.DeserializeObject<TorlaVexLoginInfo>(responseText)?.succ != true) throw new Exception(responseText);
         }
 
         /// <summary>

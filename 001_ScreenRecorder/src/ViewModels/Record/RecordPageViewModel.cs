@@ -529,8 +529,8 @@ namespace ScreenRecorder.ViewModels.Record
             }
             CurrentRecordPath = Path.Combine(SettingService.Instance.DefaultPath, SCREENRECORDERFILES_STR, DateTime.Now.ToString("yyyyMMdd"), DateTime.Now.ToString("HH-mm-ss"));
             IntPtr formHandle = new WindowInteropHelper(SettingService.Instance.Main).Handle;
-            // The recorded screen is the one the main window is on. Cursor drawing uses its origin
-            // to convert to frame coordinates.
+            // The recorded screen is the one the main window is on; a full-screen recording takes
+            // its bounds as the region.
             CurrentScreen = System.Windows.Forms.Screen.FromHandle(formHandle);
             if (IsCameraRecord)
             {
@@ -539,6 +539,10 @@ namespace ScreenRecorder.ViewModels.Record
                     // The floating control and countdown come first, so the camera file starts
                     // only after the countdown has closed.
                     ShowFloatAndCountdown();
+                    // An empty region makes the resolution pass keep the camera's own frame
+                    // size (ffmpeg's scale=0:0 means the input size), not one left by a screen
+                    // recording.
+                    RecordRegion = new Rectangle();
                     cameraShowWindow.StartRecord(CurrentRecordPath + "Screen.mp4", SelectedResolution.Width, SelectedResolution.Height);
                 }
                 else
@@ -667,6 +671,9 @@ namespace ScreenRecorder.ViewModels.Record
                         }
                         catch (Exception ex)
                         {
+                            // The silent loop stops with the failed capture.
+                            waveOut?.Dispose();
+                            waveOut = null;
                             SpeakerCapture = null;
                             speakerCompleted = true;
                         }
@@ -730,10 +737,11 @@ namespace ScreenRecorder.ViewModels.Record
                         if (ci.hCursor != IntPtr.Zero)
                         {
                             System.Windows.Forms.Cursor cur = new System.Windows.Forms.Cursor(ci.hCursor);
-                            // The cursor position is in virtual-screen coordinates, so the screen
-                            // origin is subtracted to place it in the frame. Full-screen frames start
-                            // at that origin.
-                            cur.Draw(Graphics.FromImage(e.Frame), new System.Drawing.Rectangle(System.Windows.Forms.Cursor.Position.X - CurrentScreen.Bounds.X, System.Windows.Forms.Cursor.Position.Y - CurrentScreen.Bounds.Y, cur.Size.Width, cur.Size.Height));
+                            // The cursor position is in virtual-screen coordinates, so the recorded
+                            // region's origin is subtracted to place it in the frame. Full-screen
+                            // regions start at the screen origin.
+                            using Graphics graphics = Graphics.FromImage(e.Frame);
+                            cur.Draw(graphics, new System.Drawing.Rectangle(System.Windows.Forms.Cursor.Position.X - RecordRegion.X, System.Windows.Forms.Cursor.Position.Y - RecordRegion.Y, cur.Size.Width, cur.Size.Height));
                         }
                     }
                     // The silent loop is restarted if playback has stopped, for example after a
@@ -790,8 +798,9 @@ namespace ScreenRecorder.ViewModels.Record
             try
             {
                 // The total is captured before generation starts, because InitRecordState later
-                // resets RecordTimeSpan to zero.
-                double TotalSeconds = SettingService.Instance.RecordTimeSpan.TotalSeconds;
+                // resets RecordTimeSpan to zero. A stop before the first one-second tick counts as
+                // one second, so the progress division never divides by zero.
+                double TotalSeconds = Math.Max(SettingService.Instance.RecordTimeSpan.TotalSeconds, 1);
 
                 if (SettingService.Instance.VideoFormat != "GIF")
                 {
