@@ -36,7 +36,7 @@ namespace ScreenRecorder
         /// <summary>
         /// Subtracted from every frame timestamp; public, and reset to zero by StartRecord.
         /// </summary>
-        public TimeSpan parseSpan;
+        public TimeSpan pauseSpan;
         private string MonikerString { get; set; }
         private VideoFileWriter VideoWriter { get; set; }
         public CameraShowWindow(Screen thisScreen, string monikerString)
@@ -108,9 +108,9 @@ namespace ScreenRecorder
             {
                 try
                 {
-                    // Example: recording started 10 s ago and parseSpan is 2 s, so the frame is
+                    // Example: recording started 10 s ago and pauseSpan is 2 s, so the frame is
                     // stamped at 8 s.
-                    TimeSpan span = DateTime.Now - beginTime - parseSpan;
+                    TimeSpan span = DateTime.Now - beginTime - pauseSpan;
                     // The writer is null before StartRecord and after StopRecord, so frames in
                     // those periods are skipped, and write errors are caught and dropped. The lock
                     // keeps StopRecord from closing the writer during a write.
@@ -159,7 +159,7 @@ namespace ScreenRecorder
         public void StartRecord(string filePath, int w, int h)
         {
             beginTime = DateTime.Now;
-            parseSpan = new TimeSpan();
+            pauseSpan = new TimeSpan();
             VideoWriter = new VideoFileWriter();
             //压缩倍率8
             lock (obj)

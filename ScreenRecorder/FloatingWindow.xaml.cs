@@ -113,11 +113,10 @@ namespace ScreenRecorder
         {
             WindowInteropHelper windowInteropHelper = new WindowInteropHelper(this);
             CurrentScreen = System.Windows.Forms.Screen.FromHandle(windowInteropHelper.Handle);
-            // -20 is GWL_EXSTYLE and 0x80 is WS_EX_TOOLWINDOW, which keeps the toolbar out of
-            // Alt+Tab.
-            int exStyle = (int)Utils.GetWindowLong(windowInteropHelper.Handle, (int)-20);
-            exStyle |= (int)0x00000080;
-            Utils.SetWindowLong(windowInteropHelper.Handle, (int)-20, (IntPtr)exStyle);
+            // WS_EX_TOOLWINDOW keeps the toolbar out of Alt+Tab.
+            int exStyle = (int)Utils.GetWindowLong(windowInteropHelper.Handle, (int)Utils.GetWindowLongFields.GWL_EXSTYLE);
+            exStyle |= (int)Utils.ExtendedWindowStyles.WS_EX_TOOLWINDOW;
+            Utils.SetWindowLong(windowInteropHelper.Handle, (int)Utils.GetWindowLongFields.GWL_EXSTYLE, (IntPtr)exStyle);
             //等待3秒后位置自动靠右
             Thread thread = new Thread(() =>
             {

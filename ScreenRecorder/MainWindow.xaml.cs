@@ -126,13 +126,13 @@ namespace ScreenRecorder
             // The value is recomputed from the file time on every tick instead of being counted
             // down. Because of this, missed or late ticks never make the display drift.
             SettingService.Instance.TimeRemaining = TimeSpan.FromDays(1) - (DateTime.Now - File.GetCreationTime(SettingService.Instance.newConfigPath));
-            Dispatcher.Invoke((Action)(() =>
+            Dispatcher.Invoke(() =>
             {
                 tbDoubleEleven1Hour.Text = SettingService.Instance.TimeRemaining.Hours.ToString().PadLeft(2, '0');
                 tbDoubleEleven1Min.Text = SettingService.Instance.TimeRemaining.Minutes.ToString().PadLeft(2, '0');
                 tbDoubleEleven1Sec.Text = SettingService.Instance.TimeRemaining.Seconds.ToString().PadLeft(2, '0');
                 tbDoubleEleven1Misec.Text = SettingService.Instance.TimeRemaining.Milliseconds.ToString().PadLeft(3, '0');
-            }));
+            });
             // Once the value goes below zero, the promotion is hidden and the timer is stopped and
             // cleared. The text above may show a negative component on the last tick.
             if (SettingService.Instance.TimeRemaining<TimeSpan.FromMilliseconds(0))
@@ -179,12 +179,12 @@ namespace ScreenRecorder
             // The value is derived from the file time on each tick, so a change to the system
             // clock shifts the countdown immediately.
             SettingService.Instance.TimeRemaining = TimeSpan.FromDays(1) - (DateTime.Now - File.GetCreationTime(SettingService.Instance.newConfigPath));
-            Dispatcher.Invoke((Action)(() =>
+            Dispatcher.Invoke(() =>
             {
                 tbHour.Text = SettingService.Instance.TimeRemaining.Hours.ToString().PadLeft(2, '0');
                 tbMin.Text = SettingService.Instance.TimeRemaining.Minutes.ToString().PadLeft(2, '0');
                 tbSec.Text = SettingService.Instance.TimeRemaining.Seconds.ToString().PadLeft(2, '0');
-    }));
+    });
             // Hiding the promotion stops this timer, which ends the updates.
             if (SettingService.Instance.TimeRemaining<TimeSpan.FromMilliseconds(0))
             {

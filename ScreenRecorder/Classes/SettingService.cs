@@ -287,8 +287,8 @@ namespace ScreenRecorder.Classes
                             {
                                 Val = (int) item,
                                 FieldName = item.ToString(),
-                                DisplayName = (string) result.DisplayName,
-                                RegionCode = (string) result.RegionCode
+                                DisplayName = result.DisplayName,
+                                RegionCode = result.RegionCode
                             });
                         }
                     }
@@ -314,7 +314,7 @@ namespace ScreenRecorder.Classes
                 // RegionCode contains the region at all.
                 var region = value.Split('-')[0];
                 var newItem =
-                    LanguageList.FirstOrDefault(item => item.RegionCode.Contains(region)) as LanguageModel;
+                    LanguageList.FirstOrDefault(item => item.RegionCode.Contains(region));
                 _language = newItem?.RegionCode ?? _language;
                 if (newItem == null)
                 {
@@ -390,7 +390,7 @@ namespace ScreenRecorder.Classes
                 }
 
                 var newItem =
-                   VideoFormatList.FirstOrDefault(item => item.FieldName.Contains(_videoFormat)) as VideoFormatModel;
+                   VideoFormatList.FirstOrDefault(item => item.FieldName.Contains(_videoFormat));
                 if (newItem == null)
                 {
                     _videoFormat = "MP4";
@@ -528,7 +528,7 @@ namespace ScreenRecorder.Classes
             {
                 if (_currentItem == null)
                 {
-                    _currentItem = LanguageList.FirstOrDefault(item => item.RegionCode.Equals(Language)) as LanguageModel;
+                    _currentItem = LanguageList.FirstOrDefault(item => item.RegionCode.Equals(Language));
                 }
 
                 return _currentItem;
@@ -538,7 +538,7 @@ namespace ScreenRecorder.Classes
                 var currentItem = value as string;
                 if (currentItem != null)
                 {
-                    _currentItem = LanguageList.FirstOrDefault(item => item.RegionCode.Equals(currentItem)) as LanguageModel;
+                    _currentItem = LanguageList.FirstOrDefault(item => item.RegionCode.Equals(currentItem));
                 }
                 else
                 {
@@ -568,7 +568,7 @@ namespace ScreenRecorder.Classes
             {
                 if (_currentVideoFormatItem == null)
                 {
-                    _currentVideoFormatItem = VideoFormatList.FirstOrDefault(item => item.FieldName.Equals(VideoFormat)) as VideoFormatModel;
+                    _currentVideoFormatItem = VideoFormatList.FirstOrDefault(item => item.FieldName.Equals(VideoFormat));
                 }
 
                 return _currentVideoFormatItem;
@@ -578,7 +578,7 @@ namespace ScreenRecorder.Classes
                 var currentVideoFormatItem = value as string;
                 if (currentVideoFormatItem != null)
                 {
-                    _currentVideoFormatItem = VideoFormatList.FirstOrDefault(item => item.FieldName.Equals(currentVideoFormatItem)) as VideoFormatModel;
+                    _currentVideoFormatItem = VideoFormatList.FirstOrDefault(item => item.FieldName.Equals(currentVideoFormatItem));
                 }
                 else
                 {

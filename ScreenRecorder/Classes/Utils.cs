@@ -540,7 +540,6 @@ namespace ScreenRecorder.Classes
                 string result = "";
                 using (WebResponse response = WE.Response)
                 {
-                    HttpWebResponse httpResponse = (HttpWebResponse)response;
                     using (Stream data1 = response.GetResponseStream())
                     using (var reader = new StreamReader(data1))
                     {

@@ -85,13 +85,13 @@ namespace ScreenRecorder.TorlaVexWindows
         {
             // The timer already ticks on the UI dispatcher, so this Invoke runs inline rather than
             // switching threads.
-            this.Dispatcher.Invoke((Action)(() =>
+            this.Dispatcher.Invoke(() =>
             {
                 this.tbDoubleElevenHour.Text = SettingService.Instance.TimeRemaining.Hours.ToString().PadLeft(2, '0');
                 this.tbDoubleElevenMin.Text = SettingService.Instance.TimeRemaining.Minutes.ToString().PadLeft(2, '0');
                 this.tbDoubleElevenSec.Text = SettingService.Instance.TimeRemaining.Seconds.ToString().PadLeft(2, '0');
                 this.tbDoubleElevenMisec.Text = SettingService.Instance.TimeRemaining.Milliseconds.ToString().PadLeft(3, '0');
-            }));
+            });
             // Once the shared remaining time goes negative the popup closes itself with a false
             // result.
             if (SettingService.Instance.TimeRemaining < TimeSpan.FromMilliseconds(0))

@@ -40,8 +40,8 @@ namespace ScreenRecorder.ViewModels.Record
         VideoFileWriter VideoWriter;
         private ScreenCaptureStream VideoStreamer;
         DateTime beginTime;
-        TimeSpan parseSpan;
-        DateTime parseTime;
+        TimeSpan pauseSpan;
+        DateTime pauseTime;
         private WaveOutEvent waveOut { get; set; }
         private Process FfmpegProcess { get; set; }
         private WasapiCapture SpeakerCapture { get; set; }
@@ -447,7 +447,7 @@ namespace ScreenRecorder.ViewModels.Record
             if (SelectedAudioOption == null) return;
             // Options 2 and 3 need a microphone. Option 1 is system sound only, and option 0
             // records no audio.
-            if (SelectedAudioOption.AudioOption == 2 || SelectedAudioOption.AudioOption == 3)
+            if (SelectedAudioOption.AudioOption == (int)Utils.AudioOption.OnlyMicrophone || SelectedAudioOption.AudioOption == (int)Utils.AudioOption.AllAudio)
             {
                 if (WaveInEvent.DeviceCount == 0)
                 {
@@ -608,7 +608,7 @@ namespace ScreenRecorder.ViewModels.Record
                 VideoStreamer = new ScreenCaptureStream(RecordRegion, 1000 / SelectedFrameRate.FPS);
                 // The paused time and the start time are reset together. Frame timestamps are
                 // measured from beginTime minus the accumulated pause time.
-                parseSpan = new TimeSpan();
+                pauseSpan = new TimeSpan();
                 // beginTime is set just before the stream starts, after the countdown dialog has
                 // closed, so the countdown is not part of the video timeline.
                 beginTime = DateTime.Now;
@@ -617,7 +617,7 @@ namespace ScreenRecorder.ViewModels.Record
             }
             if (SettingService.Instance.VideoFormat != "GIF")
             {
-                if (SelectedAudioOption.AudioOption == 1 || SelectedAudioOption.AudioOption == 3)
+                if (SelectedAudioOption.AudioOption == (int)Utils.AudioOption.OnlySpeaker || SelectedAudioOption.AudioOption == (int)Utils.AudioOption.AllAudio)
                 {
                     if (SpeakerCapture == null)
                     {
@@ -679,7 +679,7 @@ namespace ScreenRecorder.ViewModels.Record
                         }
                     }
                 }
-                if (SelectedAudioOption.AudioOption == 2 || SelectedAudioOption.AudioOption == 3)
+                if (SelectedAudioOption.AudioOption == (int)Utils.AudioOption.OnlyMicrophone || SelectedAudioOption.AudioOption == (int)Utils.AudioOption.AllAudio)
                 {
                     try
                     {
@@ -753,7 +753,7 @@ namespace ScreenRecorder.ViewModels.Record
                     // The timestamp is wall-clock time since start minus all paused time, so the
                     // video has no gap where a pause was. For example, a frame at 70 s after
                     // start, with one 20 s pause, is written at 50 s.
-                    TimeSpan ts = DateTime.Now - beginTime - parseSpan;
+                    TimeSpan ts = DateTime.Now - beginTime - pauseSpan;
                     VideoWriter.WriteVideoFrame(e.Frame, ts);
                     try
                     {
@@ -902,7 +902,7 @@ namespace ScreenRecorder.ViewModels.Record
                 }
                 if (SettingService.Instance.VideoFormat != "GIF")
                 {
-                    if (SelectedAudioOption.AudioOption == 3)
+                    if (SelectedAudioOption.AudioOption == (int)Utils.AudioOption.AllAudio)
                     {
                         while (!microphoneCompleted || !speakerCompleted) { };
                         if (File.Exists(CurrentRecordPath + SPEAKER_STR) && File.Exists(CurrentRecordPath + MICROPHONR_STR))
@@ -942,7 +942,7 @@ namespace ScreenRecorder.ViewModels.Record
                             }
                         }
                     }
-                    else if (SelectedAudioOption.AudioOption == 1)
+                    else if (SelectedAudioOption.AudioOption == (int)Utils.AudioOption.OnlySpeaker)
                     {
                         while (!speakerCompleted) { };
                         if (File.Exists(CurrentRecordPath + SPEAKER_STR))
@@ -951,7 +951,7 @@ namespace ScreenRecorder.ViewModels.Record
                             File.Delete(CurrentRecordPath + SPEAKER_STR);
                         }
                     }
-                    else if (SelectedAudioOption.AudioOption == 2)
+                    else if (SelectedAudioOption.AudioOption == (int)Utils.AudioOption.OnlyMicrophone)
                     {
                         while (!microphoneCompleted) { };
                         if (File.Exists(CurrentRecordPath + MICROPHONR_STR))
@@ -1116,7 +1116,7 @@ namespace ScreenRecorder.ViewModels.Record
             }
             IsCameraOpen = false;
         }
-        public void PauseRecord(string pauseSource, bool flag = false)
+        public void PauseRecord(string pauseSource, bool hidePrompt = false)
         {
             try
             {
@@ -1134,17 +1134,17 @@ namespace ScreenRecorder.ViewModels.Record
                 ContinueUnenableVisibility = Visibility.Collapsed;
                 ContinueVisibility = Visibility.Visible;
 
-                // parseTime marks the start of this pause. ContinueRecord subtracts it from the
+                // pauseTime marks the start of this pause. ContinueRecord subtracts it from the
                 // current time to get the pause length.
                 SettingService.Instance.State = RecorderState.Paused;
-                parseTime = DateTime.Now;
+                pauseTime = DateTime.Now;
                 if (!IsCameraRecord)
                 {
                     // Screen capture is signalled to stop and started again on resume. Camera
-                    // recording keeps running and relies on State and parseSpan instead.
+                    // recording keeps running and relies on State and pauseSpan instead.
                     VideoStreamer.SignalToStop();
                 }
-                if (!flag)
+                if (!hidePrompt)
                 {
                     PromptPopup promptPopup = new PromptPopup(LanguageHelper.GetValue("Pause"));
                     promptPopup.Owner = SettingService.Instance.Main;
@@ -1162,13 +1162,13 @@ namespace ScreenRecorder.ViewModels.Record
                 StopRecord();
             }
         }
-        public void ContinueRecord(string continueSource, bool flag = false)
+        public void ContinueRecord(string continueSource, bool hidePrompt = false)
         {
             // Resume acts only from the Paused state. Repeated or stray continue commands do
             // nothing.
             if (SettingService.Instance.State == RecorderState.Paused)
             {
-                if (!flag)
+                if (!hidePrompt)
                 {
                     PromptPopup promptPopup = new PromptPopup(LanguageHelper.GetValue("Continue"));
                     promptPopup.Owner = SettingService.Instance.Main;
@@ -1184,9 +1184,9 @@ namespace ScreenRecorder.ViewModels.Record
                     SettingService.Instance.Floating.imgContinue.Visibility = Visibility.Collapsed;
                 }
                 // The length of this pause is added to the running total that VideoNewFrameHandle
-                // subtracts. A recording with pauses of 10 s and 5 s has a parseSpan of 15 s after
+                // subtracts. A recording with pauses of 10 s and 5 s has a pauseSpan of 15 s after
                 // the second resume.
-                parseSpan = parseSpan.Add(DateTime.Now - parseTime);
+                pauseSpan = pauseSpan.Add(DateTime.Now - pauseTime);
                 PauseVisibility = Visibility.Visible;
                 ContinueUnenableVisibility = Visibility.Collapsed;
                 ContinueVisibility = Visibility.Collapsed;
@@ -1201,7 +1201,7 @@ namespace ScreenRecorder.ViewModels.Record
                     {
                         // Camera recording keeps its own timeline, so it is given the updated
                         // pause total each time recording resumes.
-                        cameraShowWindow.parseSpan = parseSpan;
+                        cameraShowWindow.pauseSpan = pauseSpan;
                     }
                 }
 
@@ -1290,10 +1290,10 @@ namespace ScreenRecorder.ViewModels.Record
             }
             if (AudioOptions.Count == 0)
             {
-                AudioOptions.Add(new AudioOptionViewModel(0));
-                AudioOptions.Add(new AudioOptionViewModel(1));
-                AudioOptions.Add(new AudioOptionViewModel(2));
-                AudioOptions.Add(new AudioOptionViewModel(3));
+                AudioOptions.Add(new AudioOptionViewModel((int)Utils.AudioOption.NoAudio));
+                AudioOptions.Add(new AudioOptionViewModel((int)Utils.AudioOption.OnlySpeaker));
+                AudioOptions.Add(new AudioOptionViewModel((int)Utils.AudioOption.OnlyMicrophone));
+                AudioOptions.Add(new AudioOptionViewModel((int)Utils.AudioOption.AllAudio));
                 // Index 1 is the default, meaning system sound only.
                 SelectedAudioOption = AudioOptions[1];
             }
@@ -1327,16 +1327,16 @@ namespace ScreenRecorder.ViewModels.Record
             GoogleAnalysis.Shared.AnalysisServices.SendNewDataBuriedPoint($"录屏-悬浮窗-{(SettingService.Instance.ShowFloatingWindow ? "开" : "关")}");
             switch (SelectedAudioOption.AudioOption)
             {
-                case 0:
+                case (int)Utils.AudioOption.NoAudio:
                     GoogleAnalysis.Shared.AnalysisServices.SendNewDataBuriedPoint("录屏-音频-超清");
                     break;
-                case 1:
+                case (int)Utils.AudioOption.OnlySpeaker:
                     GoogleAnalysis.Shared.AnalysisServices.SendNewDataBuriedPoint("录屏-音频-仅电脑声音");
                     break;
-                case 2:
+                case (int)Utils.AudioOption.OnlyMicrophone:
                     GoogleAnalysis.Shared.AnalysisServices.SendNewDataBuriedPoint("录屏-音频-仅麦克风声音");
                     break;
-                case 3:
+                case (int)Utils.AudioOption.AllAudio:
                     GoogleAnalysis.Shared.AnalysisServices.SendNewDataBuriedPoint("录屏-音频-电脑和麦克风声音");
                     break;
                 default:
