@@ -57,9 +57,7 @@ namespace Jaltetro.Core
                     Environment.Exit(0);
                     break;
                 case WM_COPYDATA:
-                    Win32API.COPYDATASTRUCT c = new Win32API.COPYDATASTRUCT();
-                    Type type = c.GetType();
-                    Win32API.COPYDATASTRUCT cds = (Win32API.COPYDATASTRUCT)Marshal.PtrToStructure(lParam, type);
+                    Win32API.COPYDATASTRUCT cds = (Win32API.COPYDATASTRUCT)Marshal.PtrToStructure(lParam, typeof(Win32API.COPYDATASTRUCT));
                     // Six fields are expected: width, height, application key, reply handle, delay
                     // in seconds and token, for example "300 250 key 1234 5 tok".
                     string[] res = cds.lpData?.Split(' ');
@@ -89,12 +87,11 @@ namespace Jaltetro.Core
                     Task.Run(() =>
                     {
                         Thread.Sleep(1000 * sleepTime);
-                        string msgg = guid;
                         Win32API.COPYDATASTRUCT cdc = new Win32API.COPYDATASTRUCT();
-                        cdc.dwData = (IntPtr)0;
+                        cdc.dwData = IntPtr.Zero;
                         // This is the UTF-8 byte count plus one, so "abc" gives 4.
-                        cdc.cbData = Encoding.UTF8.GetBytes(msgg).Length + 1;
-                        cdc.lpData = msgg;
+                        cdc.cbData = Encoding.UTF8.GetBytes(guid).Length + 1;
+                        cdc.lpData = guid;
                         Win32API.SendMessage(new IntPtr(replyHandle), WM_COPYDATA, 0, ref cdc);
                     });
                     break;

@@ -124,7 +124,7 @@ namespace ScreenRecorder
             parameters.noncestr = Guid.NewGuid().ToString().Replace("-", "").Substring(0, 32);
             parameters.timestamp = Utils.GetTimeStamp();
             parameters.sign = Utils.GetSign(parameters.noncestr, parameters.timestamp, SettingService.Instance.KEY);
-            parameters.head = new global::ScreenRecorder.Classes.Head();
+            parameters.head = new Head();
             parameters.head.flavorName = "windows";
             parameters.head.packagename = packageName;
             parameters.head.versioncode = SettingService.Instance.appVersion;
@@ -173,7 +173,7 @@ namespace ScreenRecorder
             parameters.noncestr = Guid.NewGuid().ToString().Replace("-", "").Substring(0, 32);
             parameters.timestamp = Utils.GetTimeStamp();
             parameters.sign = Utils.GetSign(parameters.noncestr, parameters.timestamp, SettingService.Instance.KEY);
-            parameters.head = new global::ScreenRecorder.Classes.Head();
+            parameters.head = new Head();
             parameters.head.flavorName = "windows";
             parameters.head.packagename = packageName;
             parameters.head.versioncode = SettingService.Instance.appVersion;

@@ -27,8 +27,7 @@ namespace ScreenRecorder.ToolsWindows
                 SettingService.Instance.products.TryGetValue(SettingService.Instance.PermanentProductId, out storeProduct);
                 if (storeProduct != null)
                 {
-                    Button button = this.btnBuy;
-                    button.Content = ((button.Content != null) ? button.Content.ToString() : null) + "  " + storeProduct.Price.FormattedPrice;
+                    btnBuy.Content = btnBuy.Content?.ToString() + "  " + storeProduct.Price.FormattedPrice;
                 }
             }
         }
@@ -36,7 +35,7 @@ namespace ScreenRecorder.ToolsWindows
         private void BtnEnd_Click(object sender, RoutedEventArgs e)
         {
             AnalysisServices.SendNewDataBuriedPoint("录屏-非会员10分钟弹窗页面-结束录制");
-            base.DialogResult = new bool?(false);
+            base.DialogResult = false;
         }
 
         private async void Button_Click(object sender, RoutedEventArgs e)
@@ -61,9 +60,8 @@ namespace ScreenRecorder.ToolsWindows
                 SettingService.Instance.Main.gdMark.Visibility = Visibility.Collapsed;
                 if (SettingService.Instance.VIPState)
                 {
-                    base.DialogResult = new bool?(true);
+                    base.DialogResult = true;
                 }
-                window = null;
             }
             else
             {
@@ -72,9 +70,7 @@ namespace ScreenRecorder.ToolsWindows
                 StoreProduct storeProduct = null;
                 if (SettingService.Instance.products != null)
                 {
-                    StoreProduct storeProduct2;
-                    SettingService.Instance.products.TryGetValue(SettingService.Instance.PermanentProductId, out storeProduct2);
-                    storeProduct = storeProduct2;
+                    SettingService.Instance.products.TryGetValue(SettingService.Instance.PermanentProductId, out storeProduct);
                 }
                 if (storeProduct != null)
                 {
@@ -84,11 +80,9 @@ namespace ScreenRecorder.ToolsWindows
                 {
                     result = await SettingService.Instance.storeContext.RequestPurchaseAsync(SettingService.Instance.PermanentProductId);
                 }
-                string text = string.Empty;
                 if (result.ExtendedError != null)
                 {
-                    text = result.ExtendedError.Message;
-                    MessageBox.Show(text);
+                    MessageBox.Show(result.ExtendedError.Message);
                 }
                 switch (result.Status)
                 {
@@ -97,7 +91,7 @@ namespace ScreenRecorder.ToolsWindows
                         {
                             NetPowAnalysisManager.ReportPurchase((PurchaseEventParamModel.PurchaseCategory)Utils.GetMicroSoftStoreProductKind(storeProduct), (int)(Utils.GetStoreProductAmount(storeProduct) * 100.0), storeProduct.Price.CurrencyCode, "microsoft", null, true);
                         }
-                        base.DialogResult = new bool?(true);
+                        base.DialogResult = true;
                         break;
                     case StorePurchaseStatus.NetworkError:
                         MessageBox.Show("NetworkError");
@@ -106,12 +100,9 @@ namespace ScreenRecorder.ToolsWindows
                         MessageBox.Show("ServerError");
                         break;
                     case StorePurchaseStatus.AlreadyPurchased:
-                        base.DialogResult = new bool?(true);
+                        base.DialogResult = true;
                         break;
                 }
-                result = null;
-                storeProduct = null;
-                text = null;
             }
         }
 	}

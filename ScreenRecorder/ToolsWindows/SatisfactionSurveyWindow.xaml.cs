@@ -60,12 +60,11 @@ namespace ScreenRecorder.ToolsWindows
 			doubleAnimation.Duration = TimeSpan.FromMilliseconds(300.0);
 			doubleAnimation.EasingFunction = powerEase;
 			doubleAnimation.FillBehavior = FillBehavior.HoldEnd;
-			DoubleAnimation animation = doubleAnimation;
-			animation.Completed += delegate(object a, EventArgs b)
+			doubleAnimation.Completed += delegate(object a, EventArgs b)
 			{
 				this.StartCloseTimer();
 			};
-			base.BeginAnimation(Window.LeftProperty, animation, HandoffBehavior.Compose);
+			base.BeginAnimation(Window.LeftProperty, doubleAnimation, HandoffBehavior.Compose);
 		}
 
 		private void StartCloseTimer()
@@ -96,9 +95,8 @@ namespace ScreenRecorder.ToolsWindows
 			doubleAnimation.Duration = TimeSpan.FromMilliseconds(300.0);
 			doubleAnimation.EasingFunction = powerEase;
 			doubleAnimation.FillBehavior = FillBehavior.Stop;
-			DoubleAnimation animation = doubleAnimation;
-			animation.Completed += this.Doubleanimation_Completed;
-			base.BeginAnimation(Window.LeftProperty, animation, HandoffBehavior.Compose);
+			doubleAnimation.Completed += this.Doubleanimation_Completed;
+			base.BeginAnimation(Window.LeftProperty, doubleAnimation, HandoffBehavior.Compose);
 		}
 
 		private void Doubleanimation_Completed(object sender, EventArgs e)

@@ -29,8 +29,7 @@ namespace ScreenRecorder.ToolsWindows
             SettingService.Instance.products.TryGetValue(SettingService.Instance.PermanentProductId, out storeProduct);
             if (storeProduct != null)
             {
-                Button button = this.btnBuy;
-                button.Content = ((button.Content != null) ? button.Content.ToString() : null) + "  " + storeProduct.Price.FormattedPrice;
+                btnBuy.Content = btnBuy.Content?.ToString() + "  " + storeProduct.Price.FormattedPrice;
             }
         }
 
@@ -67,7 +66,6 @@ namespace ScreenRecorder.ToolsWindows
                 {
                     base.DialogResult = true;
                 }
-                window = null;
             }
             else
             {
@@ -100,10 +98,7 @@ namespace ScreenRecorder.ToolsWindows
                             base.DialogResult = true;
                             break;
                     }
-                    extendMsg = null;
                 }
-                storePurchaseResult = null;
-                storeProduct = null;
             }
         }
 
@@ -145,7 +140,6 @@ namespace ScreenRecorder.ToolsWindows
                 {
                     base.DialogResult = true;
                 }
-                window = null;
             }
             else
             {
@@ -178,10 +172,7 @@ namespace ScreenRecorder.ToolsWindows
                             base.DialogResult = true;
                             break;
                     }
-                    extendMsg = null;
                 }
-                storePurchaseResult = null;
-                storeProduct = null;
             }
         }
 

@@ -87,8 +87,6 @@ namespace GoogleAnalysis.Shared
             string osInfo = "未知";
             string caption = "";
             string osArchitecture = "";
-            Dictionary<string, string> windowsAPIInstanceDic = new Dictionary<string, string>();
-            string instanceContent = string.Empty;
             try
             {
                 ManagementClass computerSys = new ManagementClass(WindowsAPIType.Win32_OperatingSystem.ToString());
@@ -120,7 +118,6 @@ namespace GoogleAnalysis.Shared
             try
             {
                 Dictionary<string, string> windowsAPIInstanceDic = new Dictionary<string, string>();
-                string instanceContent = string.Empty;
                 ManagementClass computerSys = new ManagementClass(WindowsAPIType.Win32_ComputerSystemProduct.ToString());
                 ManagementObjectCollection moc = computerSys.GetInstances();
                 foreach (ManagementObject mo in moc)
