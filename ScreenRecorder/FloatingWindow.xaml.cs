@@ -225,7 +225,7 @@ namespace ScreenRecorder
             IntPtr handle = new WindowInteropHelper(SettingService.Instance.Main).Handle;
             // 1 is SW_SHOWNORMAL, which restores the main window if it was minimised before it is
             // brought to the front.
-            Utils.ShowWindowAsync(handle, 1);
+            Utils.ShowWindowAsync(handle, MainWindow.SW_SHOWNORMAL);
             Utils.SetForegroundWindow(handle);
         }
 

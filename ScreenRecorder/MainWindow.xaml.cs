@@ -41,7 +41,7 @@ namespace ScreenRecorder
         #region Properties
         private const int WM_QUERYENDSESSION = 0x0011;
         private const int WM_ENDSESSION = 0x0016;
-        private const int SW_SHOWNORMAL = 1;
+        public const int SW_SHOWNORMAL = 1;
         private DispatcherTimer dispatcherTimer { get; set; }
         private RadioButton LastSeletedRb { get; set; }
         public Border bdUpdate { get; set; } 

@@ -1235,7 +1235,7 @@ namespace ScreenRecorder.ViewModels.Record
                         // The main window is restored (1 = SW_SHOWNORMAL) and brought to the
                         // front, so the modal limit prompt is not hidden behind other windows
                         // while the app is minimized.
-                        ShowWindowAsync(hWnd, 1);
+                        ShowWindowAsync(hWnd, MainWindow.SW_SHOWNORMAL);
                         SetForegroundWindow(hWnd);
                         RevisionTimeLimitPromptWindow revisionTimeLimitPromptWindow = new RevisionTimeLimitPromptWindow();
                         revisionTimeLimitPromptWindow.Owner = SettingService.Instance.Main;
